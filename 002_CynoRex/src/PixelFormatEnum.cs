@@ -1,0 +1,11 @@
+namespace CynoRex
+{
+    public enum PixelFormatEnum
+    {
+        PIXFMT_NONE,
+        PIXFMT_GRAYSCALE,
+        PIXFMT_RGB24,
+        PIXFMT_RGBA,
+        PIXFMT_YUV420,
+    }
+}

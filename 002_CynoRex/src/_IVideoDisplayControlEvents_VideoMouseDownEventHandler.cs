@@ -1,0 +1,9 @@
+using System.Runtime.InteropServices;
+
+namespace CynoRex
+{
+    [ComVisible(false)]
+    public delegate void _IVideoDisplayControlEvents_VideoMouseDownEventHandler(
+        [MarshalAs(UnmanagedType.Interface)] VideoDisplayControl vidDispControl,
+        int X, int Y);
+}
