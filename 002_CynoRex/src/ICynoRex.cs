@@ -171,7 +171,7 @@ namespace CynoRex
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         [DispId(3)]
-        void SetImageBufferRGBA([In] Array buffer, int Width, int Height, int Stride);
+        void SetImageBufferRGBA([In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_VARIANT)] Array buffer, int Width, int Height, int Stride);
     }
 
     [ComImport, Guid("96DD6AF2-3802-43BF-A159-09BBA412FAFE"), TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)))]

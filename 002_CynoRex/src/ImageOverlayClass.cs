@@ -13,7 +13,7 @@ namespace CynoRex
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(3)]
         public extern virtual void SetImageBufferRGBA(
-            [In] Array buffer, 
+            [In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_VARIANT)] Array buffer,
             int Width, int Height, int Stride);
     }
 }

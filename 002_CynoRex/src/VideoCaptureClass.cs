@@ -36,5 +36,11 @@ namespace CynoRex
         [DispId(16)]
         public extern virtual void GetCurrentFrame(
             [MarshalAs(UnmanagedType.Interface)] out FrameImage frame);
+
+        public virtual extern event _IVideoCaptureEvents_FrameReceivedEventHandler FrameReceived;
+
+        public virtual extern event _IVideoCaptureEvents_StateChangedEventHandler StateChanged;
+
+        public virtual extern event _IVideoCaptureEvents_ErrorEventHandler Error;
     }
 }
