@@ -227,6 +227,14 @@ static const ClassDef *class_named(const char *name)
     return NULL;
 }
 
+/* QueryInterface on any COM pointer, ours or not; a null pointer has no interface. */
+static HRESULT query(void *p, const char *iid, void **out)
+{
+    GUID g;
+    parse_guid(iid, &g);
+    return p ? QI_OF(p, &g, out) : E_NOINTERFACE;
+}
+
 static Obj *of_cpc(void *p) { return (Obj *)((char *)p - offsetof(Obj, cpc)); }
 static Obj *of_cp(void *p) { return (Obj *)((char *)p - offsetof(Obj, cp)); }
 
@@ -355,9 +363,7 @@ static HRESULT Add(Obj *o, void *item)
 {
     void *unk;
     trace(o, "Add");
-    GUID iid;
-    parse_guid(IID_IUnknown, &iid);
-    if (QI_OF(item, &iid, &unk) != S_OK) return E_INVALIDARG;
+    if (query(item, IID_IUnknown, &unk) != S_OK) return E_INVALIDARG;
     pthread_mutex_lock(&g_lock);
     o->items = realloc(o->items, (o->count + 1) * sizeof *o->items);
     o->items[o->count++] = unk;
@@ -380,11 +386,9 @@ static HRESULT remove_index(Obj *o, int index)
 static HRESULT Remove(Obj *o, void *item)
 {
     void *unk;
-    GUID iid;
     HRESULT hr = E_INVALIDARG;
     trace(o, "Remove");
-    parse_guid(IID_IUnknown, &iid);
-    if (!item || QI_OF(item, &iid, &unk) != S_OK) return E_INVALIDARG;
+    if (query(item, IID_IUnknown, &unk) != S_OK) return E_INVALIDARG;
     pthread_mutex_lock(&g_lock);
     for (int k = 0; k < o->count; k++)
         if (o->items[k] == unk) { hr = remove_index(o, k); break; }
@@ -527,11 +531,9 @@ static uint32_t CP_Release(void *p) { return Release(of_cp(p)); }
 static HRESULT Advise(void *p, void *unknown, int *cookie)
 {
     Obj *o = of_cp(p);
-    GUID iid;
     void *sink;
     trace(o, "Advise");
-    parse_guid(event_iid(o), &iid);
-    if (!unknown || QI_OF(unknown, &iid, &sink) != S_OK) return CONNECT_E_CANNOTCONNECT;
+    if (query(unknown, event_iid(o), &sink) != S_OK) return CONNECT_E_CANNOTCONNECT;
     pthread_mutex_lock(&g_lock);
     o->sinks = realloc(o->sinks, (o->nsinks + 1) * sizeof *o->sinks);
     o->sinks[o->nsinks].cookie = *cookie = ++o->next_cookie;
@@ -698,16 +700,14 @@ static HRESULT get_Overlays(Obj *d, void **out)
 /* Hands the ImageOverlays of the display's collection to its capture source. */
 static HRESULT DisplayUpdateOverlays(Obj *d)
 {
-    GUID iid;
     void *overlay;
     trace(d, "UpdateOverlays");
-    parse_guid(IID_IImageOverlay, &iid);
     pthread_mutex_lock(&g_lock);
     Obj *c = d->source;
     if (c) {
         clear_items(c);
         for (int k = 0; k < d->overlays->count; k++) {
-            if (QI_OF(d->overlays->items[k], &iid, &overlay) != S_OK) continue;
+            if (query(d->overlays->items[k], IID_IImageOverlay, &overlay) != S_OK) continue;
             if (VT(overlay) != vt_overlay || !((Obj *)overlay)->pixels) { RELEASE(overlay); continue; }
             c->items = realloc(c->items, (c->count + 1) * sizeof *c->items);
             c->items[c->count++] = overlay;
