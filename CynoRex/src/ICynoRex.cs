@@ -20,7 +20,7 @@ namespace CynoRex
     /// library, since early-bound calls go by slot order and late-bound calls go by DispId.
     /// </summary>
     [ComImport, Guid("15DDD9EB-2A3A-49DF-BA64-90BB2D74BCD7")]
-    [TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)))]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface ICodecFFV1
     {
         /// <summary>
@@ -44,7 +44,7 @@ namespace CynoRex
     /// Creatable class. Because it is ComImport with a class Guid, `new CodecFFV1Class()` asks COM
     /// to create the native object, and ClassInterface None adds no extra managed class interface.
     /// </summary>
-    [ComImport, Guid("1043C529-D1FE-44B4-994B-414DF80C46C5"), TypeLibType(((short)(TypeLibTypeFlags.FCanCreate))), ClassInterface(ClassInterfaceType.None)]
+    [ComImport, Guid("1043C529-D1FE-44B4-994B-414DF80C46C5"), TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None)]
     public class CodecFFV1Class : ICodecFFV1, CodecFFV1
     {
         /// <summary>
@@ -63,7 +63,7 @@ namespace CynoRex
     /// <summary>
     /// The same XML get/set pair as the FFV1 interface, under its own interface id.
     /// </summary>
-    [ComImport, Guid("9EAB5018-D435-468A-8A93-165BEDE9AC54"), TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)))]
+    [ComImport, Guid("9EAB5018-D435-468A-8A93-165BEDE9AC54"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface ICodecMPEG2
     {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -79,7 +79,7 @@ namespace CynoRex
     /// The Guid here is the class id used to create the native object, which is distinct from the
     /// ICodecMPEG2 interface id.
     /// </summary>
-    [ComImport, TypeLibType(((short)(TypeLibTypeFlags.FCanCreate))), ClassInterface(ClassInterfaceType.None), Guid("C8503D41-39A5-4803-AE0F-544AACC9FEC4")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None), Guid("C8503D41-39A5-4803-AE0F-544AACC9FEC4")]
     public class CodecMPEG2Class : ICodecMPEG2, CodecMPEG2
     {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -97,7 +97,7 @@ namespace CynoRex
     /// <summary>
     /// A third codec interface with the same XML settings pair and its own interface id.
     /// </summary>
-    [ComImport, TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))), Guid("1E855C99-D73C-4EA1-82B1-CC2812B65DD2")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable), Guid("1E855C99-D73C-4EA1-82B1-CC2812B65DD2")]
     public interface ICodecMPEG4
     {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -113,7 +113,7 @@ namespace CynoRex
     /// Declares the same two members as ICodecMPEG4, with matching DispIds, because the class
     /// implements that interface.
     /// </summary>
-    [ComImport, TypeLibType(((short)(TypeLibTypeFlags.FCanCreate))), Guid("3C61F9EA-88E0-483C-8B3D-A8C1D2AE18C2"), ClassInterface(ClassInterfaceType.None)]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("3C61F9EA-88E0-483C-8B3D-A8C1D2AE18C2"), ClassInterface(ClassInterfaceType.None)]
     public class CodecMPEG4Class : ICodecMPEG4, CodecMPEG4
     {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -125,7 +125,7 @@ namespace CynoRex
         public virtual extern void SetConfigXml([In, MarshalAs(UnmanagedType.BStr)] string configXml);
     }
 
-    [ComImport, Guid("BDB5CFCC-22A5-4296-9D02-85485BEB39E0"), TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)))]
+    [ComImport, Guid("BDB5CFCC-22A5-4296-9D02-85485BEB39E0"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface IFrameImage
     {
         /// <summary>
@@ -137,7 +137,7 @@ namespace CynoRex
         void GetHBitmap(out long hBitmap);
     }
 
-    [ComImport, Guid("FB28E77B-5F04-4B5A-81A7-AC1266D9A2E0"), TypeLibType(((short)(TypeLibTypeFlags.FCanCreate))), ClassInterface(ClassInterfaceType.None)]
+    [ComImport, Guid("FB28E77B-5F04-4B5A-81A7-AC1266D9A2E0"), TypeLibType(TypeLibTypeFlags.FCanCreate), ClassInterface(ClassInterfaceType.None)]
     public class FrameImageClass : IFrameImage, FrameImage
     {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -149,7 +149,7 @@ namespace CynoRex
     /// Only the XML get/set pair is declared here. DispIds 4 and 5 must match the native interface,
     /// because calls made through IDispatch find members by these numbers.
     /// </summary>
-    [ComImport, TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))), Guid("890B4A72-9A2E-4113-9642-50D1383465CC")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable), Guid("890B4A72-9A2E-4113-9642-50D1383465CC")]
     public interface IIPCamera
     {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -161,7 +161,7 @@ namespace CynoRex
         void SetConfigXml([In, MarshalAs(UnmanagedType.BStr)] string configXml);
     }
 
-    [ComImport, Guid("39A5483D-152C-4628-80D6-28DC92F97751"), TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)))]
+    [ComImport, Guid("39A5483D-152C-4628-80D6-28DC92F97751"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface IImageOverlay
     {
         /// <summary>
@@ -174,7 +174,7 @@ namespace CynoRex
         void SetImageBufferRGBA([In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_VARIANT)] Array buffer, int Width, int Height, int Stride);
     }
 
-    [ComImport, Guid("96DD6AF2-3802-43BF-A159-09BBA412FAFE"), TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)))]
+    [ComImport, Guid("96DD6AF2-3802-43BF-A159-09BBA412FAFE"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface IMotionZone
     {
         /// <summary>
@@ -189,7 +189,7 @@ namespace CynoRex
         void SetConfigXml([In, MarshalAs(UnmanagedType.BStr)] string configXml);
     }
 
-    [ComImport, Guid("0970CF50-678B-4E7F-A686-25F32D433072"), TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)))]
+    [ComImport, Guid("0970CF50-678B-4E7F-A686-25F32D433072"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface IMotionZoneCollection
     {
         /// <summary>
@@ -216,7 +216,7 @@ namespace CynoRex
         void Clear();
     }
 
-    [ComImport, Guid("6804FF4B-913B-4B82-A761-5CCAF6650205"), TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)))]
+    [ComImport, Guid("6804FF4B-913B-4B82-A761-5CCAF6650205"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface IOutputVideoFile
     {
         /// <summary>
@@ -231,7 +231,7 @@ namespace CynoRex
         void SetConfigXml([In, MarshalAs(UnmanagedType.BStr)] string configXml);
     }
 
-    [ComImport, TypeLibType(((short)(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable))), Guid("95817658-0CDA-4B86-AC88-54591E232068")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable), Guid("95817658-0CDA-4B86-AC88-54591E232068")]
     public interface IOverlayCollection
     {
         /// <summary>
@@ -358,7 +358,7 @@ namespace CynoRex
             // A failing HRESULT surfaces as an exception, which leaves m_ConnectionPoint null so
             // the next add tries again.
             m_ConnectionPointContainer.FindConnectionPoint(ref tmp, out pCP);
-            m_ConnectionPoint = pCP as System.Runtime.InteropServices.ComTypes.IConnectionPoint;
+            m_ConnectionPoint = pCP;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 
@@ -657,7 +657,7 @@ namespace CynoRex
 
             tmp = new Guid(0x10c557ee, 0xec68, 0x4330, 0xbf, 0x7d, 0xbd, 0x99, 0x0f, 0x85, 0xed, 0x1e);
             m_ConnectionPointContainer.FindConnectionPoint(ref tmp, out pCP);
-            m_ConnectionPoint = pCP as System.Runtime.InteropServices.ComTypes.IConnectionPoint;
+            m_ConnectionPoint = pCP;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 
