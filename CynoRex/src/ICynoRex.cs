@@ -345,7 +345,7 @@ namespace CynoRex
         private System.Runtime.InteropServices.ComTypes.IConnectionPoint m_ConnectionPoint;
 
         /// <summary>
-        /// Finds the connection point for the event interface identified by the Guid built below,
+        /// Finds the connection point for the event interface _IVideoDisplayControlEvents,
         /// and starts a fresh sink list. It is called only from the add methods, while the lock is
         /// held.
         /// </summary>
@@ -354,7 +354,7 @@ namespace CynoRex
             Guid tmp;
             System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = null;
 
-            tmp = new Guid(0x8f897058, 0xf736, 0x4f4c, 0xa2, 0xa3, 0x68, 0x7f, 0x9f, 0x4d, 0x19, 0x65);
+            tmp = typeof(_IVideoDisplayControlEvents).GUID;
             // A failing HRESULT surfaces as an exception, which leaves m_ConnectionPoint null so
             // the next add tries again.
             m_ConnectionPointContainer.FindConnectionPoint(ref tmp, out pCP);
@@ -655,7 +655,7 @@ namespace CynoRex
             Guid tmp;
             System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = null;
 
-            tmp = new Guid(0x10c557ee, 0xec68, 0x4330, 0xbf, 0x7d, 0xbd, 0x99, 0x0f, 0x85, 0xed, 0x1e);
+            tmp = typeof(_IVideoCaptureEvents).GUID;
             m_ConnectionPointContainer.FindConnectionPoint(ref tmp, out pCP);
             m_ConnectionPoint = pCP;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
