@@ -303,14 +303,14 @@ namespace CynoRex
         }
 
         /// <summary>
-        /// Unlike down and up, the move callback also carries a button value, which is passed
+        /// Unlike down and up, the move callback also carries the keys value, which is passed
         /// through as received.
         /// </summary>
-        public void VideoMouseMove(VideoDisplayControl sender, int button, int x, int y)
+        public void VideoMouseMove(VideoDisplayControl sender, int x, int y, int keys)
         {
             if (m_VideoMouseMoveDelegate != null)
             {
-                m_VideoMouseMoveDelegate.Invoke(sender, button, x, y);
+                m_VideoMouseMoveDelegate.Invoke(sender, x, y, keys);
                 return;
             }
         }
